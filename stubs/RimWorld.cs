@@ -5,15 +5,9 @@ namespace RimWorld
 {
     public class Blueprint : Thing { }
 
-    public static class DesignationDefOf
-    {
-        public static DesignationDef RemoveFloor = new() { defName = "RemoveFloor" };
-    }
+    public static class DesignationDefOf { public static DesignationDef RemoveFloor = new() { defName = "RemoveFloor" }; }
 
-    public static class KeyBindingDefOf
-    {
-        public static KeyBindingDef Misc6 = new() { defName = "Misc6" };
-    }
+    public static class KeyBindingDefOf { public static KeyBindingDef Misc6 = new() { defName = "Misc6" }; }
 
     public class Designator_RemoveFloor : Designator
     {

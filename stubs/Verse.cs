@@ -36,8 +36,8 @@ namespace Verse
 
     public class DesignationCategoryDef : Def { public List<Type> specialDesignatorClasses; }
 
-    public enum FillCategory { None, Partial, Full }
-    public enum Traversability { Standable, PassThroughOnly, Impassable }
+    public enum FillCategory { None, Full }
+    public enum Traversability { Standable, Impassable }
 
     public static class DefDatabase<T> where T : Def
     {

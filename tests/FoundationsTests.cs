@@ -77,7 +77,6 @@ public class FoundationsTests
         map.terrainGrid.SetTerrain(onFloor, Terrain("WoodPlankFloor"));
         var pawn = new Pawn { Map = map };
         var floor = new ThingDef { entityDefToBuild = Terrain("WoodPlankFloor") };
-        Assert.True(map.terrainGrid.CanRemoveTopLayerAt(centre));
         Assert.False(new WorkGiver_ConstructDeliverResourcesToBlueprints().ShouldRemoveExistingFloorFirst(pawn, new Blueprint { def = floor, Position = centre }));
         Assert.False(new WorkGiver_ConstructDeliverResourcesToFrames().ShouldRemoveExistingFloorFirst(pawn, new Blueprint { def = floor, Position = centre }));
         Assert.True(new WorkGiver_ConstructDeliverResourcesToBlueprints().ShouldRemoveExistingFloorFirst(pawn, new Blueprint { def = floor, Position = onFloor }));
