@@ -150,6 +150,12 @@ namespace Verse
         public static Building GetEdifice(this IntVec3 c, Map map) => map.things.OfType<Building>().FirstOrDefault(b => b.Position.Equals(c));
     }
 
+    public static class GenLeaving
+    {
+        // The game drops a removed terrain's leavings here; the stand-in has no items to drop.
+        public static void DoLeavingsFor(TerrainDef terrainDef, IntVec3 cell, Map map) { }
+    }
+
     public static class GenRadial
     {
         public static IEnumerable<IntVec3> RadialCellsAround(IntVec3 center, float radius, bool useCenter)
