@@ -152,7 +152,7 @@ namespace Verse
 
     public static class GenLeaving
     {
-        // The game drops a removed terrain's leavings here; the stand-in has no items to drop.
+        // No items to drop here.
         public static void DoLeavingsFor(TerrainDef terrainDef, IntVec3 cell, Map map) { }
     }
 

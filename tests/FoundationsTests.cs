@@ -67,8 +67,6 @@ public class FoundationsTests
         map = Ground("Soil");
         map.terrainGrid.RemoveTopLayer(centre);
         Assert.Equal("Marsh", centre.GetTerrain(map).defName);
-
-        map = Ground("Soil");
         var corner = new IntVec3(0, 0, 0);
         map.terrainGrid.SetTerrain(corner, Terrain("LUWoodenFoundation"));
         map.terrainGrid.SetTerrain(new IntVec3(1, 0, 0), Terrain("WaterShallow"));
